@@ -120,11 +120,12 @@ public class JobTests : IDisposable
     public void ResetPrinterEndsThePageWithoutTheCloseFlag()
     {
         StartPrinter();
-        byte[] data = WriteData(1000, "ResetPrinter");
+        byte[] data = WriteData(150000, "ResetPrinter");
         Finish(Start());
 
-        Assert.Equal(new[] { "Connect", "StartJob", "StartPage", "SendData", "FinishPage", "FinishJob", "Disconnect" }, Operations());
-        Assert.Equal("SendData Key=1 length=1000 sequenceNumber=0 endFlag=true", Calls()[3]);
+        Assert.Equal(new[] { "Connect", "StartJob", "StartPage", "SendData", "SendData", "FinishPage", "FinishJob", "Disconnect" }, Operations());
+        Assert.Equal("SendData Key=1 length=100000 sequenceNumber=0 endFlag=false", Calls()[3]);
+        Assert.Equal("SendData Key=1 length=50000 sequenceNumber=1 endFlag=true", Calls()[4]);
         Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "1.prn")));
     }
 
