@@ -53,24 +53,24 @@ class Printer(http.server.BaseHTTPRequestHandler):
         found = parts(body)
         binary = {re.search(r"Content-ID: <([^>]*)>", head, re.I).group(1): content for head, content in found[1:]}
         request = ET.fromstring(found[0][1]).find(".//{%s}%s" % (KCSIO, operation))
-        values, data = [], b""
+        values, data = {}, b""
         for element in request.iter():
             name = element.tag.split("}")[1]
             if name == "data":
                 include = element.find("{http://www.w3.org/2004/08/xop/include}Include")
                 data = binary[urllib.parse.unquote(include.get("href")[4:])] if include is not None \
                     else base64.b64decode(element.text or "")
-                values.append("length=%d" % len(data))
+                values["length"] = len(data)
             elif len(element) == 0 and element is not request and name != "Include":
-                values.append("%s=%s" % (name, element.text or ""))
+                values[name] = element.text or ""
         result = RESULTS.get(operation, "")
         with lock:
             with open(os.path.join(OUTDIR, "printer.log"), "a") as log:
-                log.write(" ".join([operation] + values) + "\n")
+                log.write(" ".join([operation] + ["%s=%s" % value for value in values.items()]) + "\n")
             if operation == "StartJob":
                 result %= next(keys)
             if operation == "SendData":
-                self.store(dict(value.split("=", 1) for value in values), data)
+                self.store(values["Key"], int(values["sequenceNumber"]), data)
         if operation == "SendData":
             self.send_response(202)
             self.send_header("Content-Length", "0")
@@ -89,10 +89,10 @@ class Printer(http.server.BaseHTTPRequestHandler):
         self.end_headers()
         self.wfile.write(reply)
 
-    def store(self, values, data):
-        state = blocks.setdefault(values["Key"], [0, {}])
-        state[1][int(values["sequenceNumber"])] = data
-        with open(os.path.join(OUTDIR, values["Key"] + ".prn"), "ab") as prn:
+    def store(self, key, sequence_number, data):
+        state = blocks.setdefault(key, [0, {}])
+        state[1][sequence_number] = data
+        with open(os.path.join(OUTDIR, key + ".prn"), "ab") as prn:
             while state[0] in state[1]:
                 prn.write(state[1].pop(state[0]))
                 state[0] += 1
