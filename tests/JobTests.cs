@@ -124,8 +124,9 @@ public class JobTests : IDisposable
         Finish(Start());
 
         Assert.Equal(new[] { "Connect", "StartJob", "StartPage", "SendData", "SendData", "FinishPage", "FinishJob", "Disconnect" }, Operations());
-        Assert.Equal("SendData Key=1 length=100000 sequenceNumber=0 endFlag=false", Calls()[3]);
-        Assert.Equal("SendData Key=1 length=50000 sequenceNumber=1 endFlag=true", Calls()[4]);
+        string[] calls = Calls();
+        Assert.Equal("SendData Key=1 length=100000 sequenceNumber=0 endFlag=false", calls[3]);
+        Assert.Equal("SendData Key=1 length=50000 sequenceNumber=1 endFlag=true", calls[4]);
         Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "1.prn")));
     }
 
@@ -182,7 +183,8 @@ public class JobTests : IDisposable
         program.KeepAlive();
 
         Assert.Equal(new[] { "Connect", "StartJob", "GetJobStatus", "AbortPage", "KeepAlive" }, Operations());
-        Assert.Equal("GetJobStatus Key=1", Calls()[2]);
-        Assert.Equal("AbortPage Key=1", Calls()[3]);
+        string[] calls = Calls();
+        Assert.Equal("GetJobStatus Key=1", calls[2]);
+        Assert.Equal("AbortPage Key=1", calls[3]);
     }
 }
