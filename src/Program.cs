@@ -281,8 +281,10 @@ namespace RalveVex
                         strStopFileName = strStopFileName + strSessionId + "_close.flag";
                         bool flagResetPrinter = false;
                         bool flagResetPrinterAbort = false;
-                        while ((i < maxWait) && (File.Exists(strStopFileName) == false) && (flagResetPrinter == false))
+                        while ((i < maxWait) && (flagResetPrinter == false))
                         {
+                            // Look for the close flag before reading, so that the data written before it is still sent
+                            bool flagClose = File.Exists(strStopFileName);
                             if (dataFile1 == null)
                             {
                                 if (File.Exists(strDataFileName1))
@@ -297,6 +299,14 @@ namespace RalveVex
                                     }
                                 }
                                 i++;
+                                if (dataFile1 == null)
+                                {
+                                    if (flagClose)
+                                    {
+                                        break;
+                                    }
+                                    System.Threading.Thread.Sleep(1000);
+                                }
                             }
                             else
                             {
@@ -311,6 +321,7 @@ namespace RalveVex
                                 }
                                 if (bytesRead > 0)
                                 {
+                                    i = 0;
                                     int posCmp = Memcmp(channelBuffer, 0, ResetPrinterByte);
                                     if (posCmp != -1)
                                     {
@@ -330,6 +341,15 @@ namespace RalveVex
                                     Memcpy(channelBuffer1, 0, channelBuffer, 0, bytesRead);
                                     ralvevex.SendData(channelBuffer1, bytesRead, sequenceNumber, flagResetPrinter);
                                     sequenceNumber++;
+                                }
+                                else if (flagClose)
+                                {
+                                    break;
+                                }
+                                else
+                                {
+                                    i++;
+                                    System.Threading.Thread.Sleep(1000);
                                 }
                             }
                         }

@@ -83,6 +83,13 @@ public class JobTests : IDisposable
         return Calls().Select(call => call.Split(' ')[0]).ToArray();
     }
 
+    // The CPU time that Linux counted for a process, in its clock ticks (100 a second)
+    static long CpuTicks(Process program)
+    {
+        string[] stat = File.ReadAllText("/proc/" + program.Id + "/stat").Split(')')[1].Split(' ');
+        return long.Parse(stat[12]) + long.Parse(stat[13]);
+    }
+
     byte[] WriteData(int length, string marker)
     {
         var data = new byte[length];
@@ -95,13 +102,21 @@ public class JobTests : IDisposable
     public void PrintsAPageUntilTheCloseFlag()
     {
         StartPrinter();
-        byte[] data = WriteData(250000, "");
         Process program = Start();
+        for (int i = 0; i < 300 && !(File.Exists(Path.Combine(dir, "printer.log")) && Operations().Contains("StartPage")); i++)
+        {
+            Thread.Sleep(100);
+        }
+        Thread.Sleep(500);
+        byte[] data = WriteData(250000, "");
         string prn = Path.Combine(dir, "1.prn");
         for (int i = 0; i < 300 && !(File.Exists(prn) && new FileInfo(prn).Length == data.Length); i++)
         {
             Thread.Sleep(100);
         }
+        long busy = CpuTicks(program);
+        Thread.Sleep(2000);
+        Assert.True(CpuTicks(program) - busy < 100, "waits for more data without spinning");
         File.WriteAllText(Path.Combine(dir, "S1_close.flag"), "");
         Finish(program);
 
@@ -163,12 +178,25 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void NoDataFileFinishesAnEmptyPage()
+    public void TheCloseFlagWithNoDataFileFinishesAnEmptyPage()
     {
         StartPrinter();
+        File.WriteAllText(Path.Combine(dir, "S1_close.flag"), "");
         Finish(Start());
 
         Assert.Equal(new[] { "Connect", "StartJob", "StartPage", "FinishPage", "FinishJob", "Disconnect" }, Operations());
+    }
+
+    [Fact]
+    public void DataWrittenBeforeTheCloseFlagIsAllSent()
+    {
+        StartPrinter();
+        byte[] data = WriteData(150000, "");
+        File.WriteAllText(Path.Combine(dir, "S1_close.flag"), "");
+        Finish(Start());
+
+        Assert.Equal(new[] { "Connect", "StartJob", "StartPage", "SendData", "SendData", "FinishPage", "FinishJob", "Disconnect" }, Operations());
+        Assert.Equal(data, File.ReadAllBytes(Path.Combine(dir, "1.prn")));
     }
 
     [Fact]
