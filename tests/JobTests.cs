@@ -83,6 +83,15 @@ public class JobTests : IDisposable
         return Calls().Select(call => call.Split(' ')[0]).ToArray();
     }
 
+    // Gives the program up to 30 s to reach what the test waits for
+    static void WaitFor(Func<bool> reached)
+    {
+        for (int i = 0; i < 300 && !reached(); i++)
+        {
+            Thread.Sleep(100);
+        }
+    }
+
     // The CPU time that Linux counted for a process, in its clock ticks (100 a second)
     static long CpuTicks(Process program)
     {
@@ -103,17 +112,11 @@ public class JobTests : IDisposable
     {
         StartPrinter();
         Process program = Start();
-        for (int i = 0; i < 300 && !(File.Exists(Path.Combine(dir, "printer.log")) && Operations().Contains("StartPage")); i++)
-        {
-            Thread.Sleep(100);
-        }
+        WaitFor(() => File.Exists(Path.Combine(dir, "printer.log")) && Operations().Contains("StartPage"));
         Thread.Sleep(500);
         byte[] data = WriteData(250000, "");
         string prn = Path.Combine(dir, "1.prn");
-        for (int i = 0; i < 300 && !(File.Exists(prn) && new FileInfo(prn).Length == data.Length); i++)
-        {
-            Thread.Sleep(100);
-        }
+        WaitFor(() => File.Exists(prn) && new FileInfo(prn).Length == data.Length);
         long busy = CpuTicks(program);
         Thread.Sleep(2000);
         Assert.True(CpuTicks(program) - busy < 100, "waits for more data without spinning");
