@@ -263,21 +263,21 @@ namespace RalveVex
                         int i = 0;
                         int maxWait = 3600;
                         int sequenceNumber = 0;
+                        string strCommandFileName = "";
                         string strDataFileName = "";
-                        string strDataFileName1 = "";
                         string strStopFileName = "";
-                        FileStream dataFile1 = null;
+                        FileStream dataFile = null;
                         int maxBufferRead = 100000;
                         int bufferPosition = 0;
                         byte[] channelBuffer = new byte[maxBufferRead];
                         // Build the names of the files we will look for
-                        strDataFileName = Path.GetFileName(strCommandFile);
-                        strDataFileName1 = strCommandFile;
-                        strDataFileName1 = strDataFileName1.Replace(strDataFileName, "");
-                        strDataFileName1 = strDataFileName1 + strSessionId + "_row.data";
-                        strDataFileName = Path.GetFileName(strCommandFile);
+                        strCommandFileName = Path.GetFileName(strCommandFile);
+                        strDataFileName = strCommandFile;
+                        strDataFileName = strDataFileName.Replace(strCommandFileName, "");
+                        strDataFileName = strDataFileName + strSessionId + "_row.data";
+                        strCommandFileName = Path.GetFileName(strCommandFile);
                         strStopFileName = strCommandFile;
-                        strStopFileName = strStopFileName.Replace(strDataFileName, "");
+                        strStopFileName = strStopFileName.Replace(strCommandFileName, "");
                         strStopFileName = strStopFileName + strSessionId + "_close.flag";
                         bool flagResetPrinter = false;
                         bool flagResetPrinterAbort = false;
@@ -285,13 +285,13 @@ namespace RalveVex
                         {
                             // Look for the close flag before reading, so that the data written before it is still sent
                             bool flagClose = File.Exists(strStopFileName);
-                            if (dataFile1 == null)
+                            if (dataFile == null)
                             {
-                                if (File.Exists(strDataFileName1))
+                                if (File.Exists(strDataFileName))
                                 {
                                     try
                                     {
-                                        dataFile1 = File.Open(strDataFileName1, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                                        dataFile = File.Open(strDataFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                                     }
                                     catch (Exception ex)
                                     {
@@ -299,7 +299,7 @@ namespace RalveVex
                                     }
                                 }
                                 i++;
-                                if (dataFile1 == null)
+                                if (dataFile == null)
                                 {
                                     if (flagClose)
                                     {
@@ -313,7 +313,7 @@ namespace RalveVex
                                 int bytesRead = 0;
                                 try
                                 {
-                                    bytesRead = dataFile1.Read(channelBuffer, 0, maxBufferRead - bufferPosition);
+                                    bytesRead = dataFile.Read(channelBuffer, 0, maxBufferRead - bufferPosition);
                                 }
                                 catch (Exception ex)
                                 {
