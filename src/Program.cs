@@ -128,7 +128,7 @@ namespace RalveVex
         private KcsIOClient m_proxi;
         private int m_nImageVerticalPixelCount = 0;
         localhost.KcsIO.JobHandle handle;
-        private static int Memcmp(byte[] b1, int startPos, byte[] b2)
+        private static int IndexOf(byte[] b1, int startPos, byte[] b2)
         {
             for (int l = startPos; l < b1.Length; l++)
             {
@@ -322,10 +322,10 @@ namespace RalveVex
                                 if (bytesRead > 0)
                                 {
                                     i = 0;
-                                    int posCmp = Memcmp(channelBuffer, 0, ResetPrinterByte);
+                                    int posCmp = IndexOf(channelBuffer, 0, ResetPrinterByte);
                                     if (posCmp != -1)
                                     {
-                                        int posCmp2 = Memcmp(channelBuffer, 0, ResetPrinterAbortByte);
+                                        int posCmp2 = IndexOf(channelBuffer, 0, ResetPrinterAbortByte);
                                         if (posCmp2 != -1)
                                         {
                                             flagResetPrinterAbort = true;
