@@ -465,34 +465,34 @@ namespace RalveVex
             int ret = 0;
             try
             {
-                localhost.KcsIO.PageCreationSetting retVal = new localhost.KcsIO.PageCreationSetting();
-                retVal.ExitTray = ExitTray;
-                retVal.FoldingPresetId = FoldProgram;
-                retVal.ImageCompression = ImageCompression;
-                retVal.ImageDataFormat = ImageDataFormat;
-                retVal.ImageHorizontalPixelCount = ImageHorizontalPixelCount;
-                retVal.ImageHorizontalResolution = ImageHorizontalResolution;
-                retVal.ImageVerticalPixelCount = ImageVerticalPixelCount;
-                retVal.ImageVerticalResolution = ImageVerticalResolution;
+                localhost.KcsIO.PageCreationSetting setting = new localhost.KcsIO.PageCreationSetting();
+                setting.ExitTray = ExitTray;
+                setting.FoldingPresetId = FoldProgram;
+                setting.ImageCompression = ImageCompression;
+                setting.ImageDataFormat = ImageDataFormat;
+                setting.ImageHorizontalPixelCount = ImageHorizontalPixelCount;
+                setting.ImageHorizontalResolution = ImageHorizontalResolution;
+                setting.ImageVerticalPixelCount = ImageVerticalPixelCount;
+                setting.ImageVerticalResolution = ImageVerticalResolution;
                 m_nImageVerticalPixelCount = ImageVerticalPixelCount;
-                retVal.MediaId = Media;
-                retVal.PageCopyCount = PageCopyCount;
-                retVal.PageDisplayName = PageDisplayName;
-                retVal.PrintMode = PrintMode;
-                Log(string.Format("retVal.ImageDataFormat={0}", retVal.ImageDataFormat));
-                Log(string.Format("retVal.ImageHorizontalPixelCount={0}", retVal.ImageHorizontalPixelCount));
-                Log(string.Format("retVal.ImageHorizontalResolution={0}", retVal.ImageHorizontalResolution));
-                Log(string.Format("retVal.ImageVerticalPixelCount={0}", retVal.ImageVerticalPixelCount));
-                Log(string.Format("retVal.ImageVerticalResolution={0}", retVal.ImageVerticalResolution));
-                Log(string.Format("retVal.ImageCompression={0}", retVal.ImageCompression));
-                Log(string.Format("retVal.MediaId={0}", retVal.MediaId));
-                Log(string.Format("retVal.PageCopyCount={0}", retVal.PageCopyCount));
-                Log(string.Format("retVal.PageDisplayName={0}", retVal.PageDisplayName));
-                Log(string.Format("retVal.PrintMode={0}", retVal.PrintMode));
-                Log(string.Format("retVal.ExitTray={0}", retVal.ExitTray));
-                Log(string.Format("retVal.FoldingPresetId={0}", retVal.FoldingPresetId));
-                ret = (m_proxi.StartPage(handle, retVal) == true) ? 1 : 0;
-                Log(string.Format("StartPage res={0} retVal={1}", ret, retVal.ToString()));
+                setting.MediaId = Media;
+                setting.PageCopyCount = PageCopyCount;
+                setting.PageDisplayName = PageDisplayName;
+                setting.PrintMode = PrintMode;
+                Log(string.Format("setting.ImageDataFormat={0}", setting.ImageDataFormat));
+                Log(string.Format("setting.ImageHorizontalPixelCount={0}", setting.ImageHorizontalPixelCount));
+                Log(string.Format("setting.ImageHorizontalResolution={0}", setting.ImageHorizontalResolution));
+                Log(string.Format("setting.ImageVerticalPixelCount={0}", setting.ImageVerticalPixelCount));
+                Log(string.Format("setting.ImageVerticalResolution={0}", setting.ImageVerticalResolution));
+                Log(string.Format("setting.ImageCompression={0}", setting.ImageCompression));
+                Log(string.Format("setting.MediaId={0}", setting.MediaId));
+                Log(string.Format("setting.PageCopyCount={0}", setting.PageCopyCount));
+                Log(string.Format("setting.PageDisplayName={0}", setting.PageDisplayName));
+                Log(string.Format("setting.PrintMode={0}", setting.PrintMode));
+                Log(string.Format("setting.ExitTray={0}", setting.ExitTray));
+                Log(string.Format("setting.FoldingPresetId={0}", setting.FoldingPresetId));
+                ret = (m_proxi.StartPage(handle, setting) == true) ? 1 : 0;
+                Log(string.Format("StartPage res={0} setting={1}", ret, setting.ToString()));
             }
             catch (Exception ex)
             {
