@@ -373,8 +373,7 @@ namespace RalveVex
             int ret = 0;
             try
             {
-                string strPort = string.Format("{0}", port);
-                string strlocationUrl = string.Format("http://{0}:{1}/KcsIO/1.0.0.0/BasicHttp", ip, strPort);
+                string strlocationUrl = string.Format("http://{0}:{1}/KcsIO/1.0.0.0/BasicHttp", ip, port);
                 System.Uri baseAddress = new System.Uri(strlocationUrl);
                 ServiceHost host = new ServiceHost(typeof(KcsIOClient), baseAddress);
 
@@ -382,7 +381,6 @@ namespace RalveVex
                 httpBinding.MessageEncoding = System.ServiceModel.WSMessageEncoding.Mtom;
                 AddressHeader contractAddressHeader = AddressHeader.CreateAddressHeader("specialservice1", strlocationUrl, 1);
                 AddressHeader[] headers = new AddressHeader[] { contractAddressHeader };
-                AddressHeaderCollection headerCollection = new AddressHeaderCollection(headers);
                 EndpointIdentity serviceIdentity = EndpointIdentity.CreateUpnIdentity("BasicHttpBinding_KcsIO");
                 EndpointAddress endpointAddress = new EndpointAddress(baseAddress, serviceIdentity, headers);
 
