@@ -103,4 +103,5 @@ class Printer(http.server.BaseHTTPRequestHandler):
 
 if __name__ == "__main__":
     OUTDIR = sys.argv[2]
+    os.makedirs(OUTDIR, exist_ok=True)
     http.server.ThreadingHTTPServer(("127.0.0.1", int(sys.argv[1])), Printer).serve_forever()
